@@ -145,8 +145,7 @@ public class ModalAnimation : MonoBehaviour {
 
 		tweener = transform.DOMove (newPos, exitDuration);
 		tweener.OnComplete (forceHide);
-		// exitEase is not used; the exit always uses InFlash.
-		tweener.SetEase (Ease.InFlash);
+		tweener.SetEase (exitEase);
 	}
 
 	void forceHide(){

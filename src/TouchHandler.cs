@@ -30,16 +30,14 @@ public class TouchHandler: MonoBehaviour
 	public bool multitouch;
 
 	/// <summary>
-	/// Builds a template object and instantiates a copy of it, so two "[TouchHandler]" objects
-	/// exist; instance is not assigned here.
+	/// Builds the shared "[TouchHandler]" object once and assigns it to instance.
 	/// </summary>
 	public static void Init()
 	{
 		if (instance == null) {
 			GameObject prefab = new GameObject ();
 			prefab.name = "[TouchHandler]";
-			prefab.AddComponent<TouchHandler>();
-			GameObject.Instantiate (prefab);
+			instance = prefab.AddComponent<TouchHandler>();
 		}
 	}
 

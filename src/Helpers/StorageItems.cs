@@ -245,8 +245,8 @@ namespace Helpers
             setIndexSelected(newValue - 1);
             if (isActive)
             {
-                // Only PlayerPrefs is written here. items keeps its old value for this id.
                 PlayerPrefs.SetInt(item, 1);
+                items[newValue - 1] = 1;
             }
 
             return isActive;

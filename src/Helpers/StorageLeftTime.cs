@@ -75,6 +75,7 @@ namespace Helpers
         float calculeLeftTime()
         {
             leftTime -= (Time.time - deltaLeftTime);
+            deltaLeftTime = Time.time;
 
             if (leftTime <= 0)
             {

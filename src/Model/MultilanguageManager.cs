@@ -73,7 +73,7 @@ namespace Model
         {
             if (PlayerPrefs.HasKey(LANG_KEY))
             {
-                LANG = 0;
+                LANG = PlayerPrefs.GetInt(LANG_KEY);
             }
             else
             {
