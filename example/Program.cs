@@ -1,4 +1,5 @@
 using System;
+using System.Net;
 using UnityEngine;
 
 namespace Example
@@ -11,6 +12,10 @@ namespace Example
     {
         public static void Main()
         {
+            // Web requests (the "more apps" check and icons) go through http_proxy; with none set,
+            // they go to a closed port on this machine, so no outside address is reached.
+            if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("http_proxy")))
+                WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:9");
             Scenes.Register();
             Engine.LoadScene(0);
             Console.Write(Host.Screen());
