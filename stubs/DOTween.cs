@@ -12,7 +12,7 @@ namespace DG.Tweening
     public delegate T DOGetter<out T>();
     public delegate void DOSetter<in T>(T pNewValue);
 
-    public enum Ease { Unset, Linear, InSine, OutSine, InOutSine, InFlash, OutBounce, OutElastic }
+    public enum Ease { Unset, InSine, OutSine, InOutSine, InFlash, OutBounce, OutElastic }
 
     public enum LoopType { Restart, Yoyo }
 

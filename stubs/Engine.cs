@@ -267,7 +267,6 @@ namespace UnityEngine
     {
         internal static bool down, held, up;
         public static Touch[] touches { get; internal set; } = new Touch[0];
-        public static int touchCount => touches.Length;
         public static Vector3 mousePosition { get; internal set; }
         public static bool GetMouseButton(int button) => button == 0 && held;
         public static bool GetMouseButtonDown(int button) => button == 0 && down;

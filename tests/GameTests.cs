@@ -176,6 +176,7 @@ namespace Tests
             TextMeshPro word = Object.FindObjectsOfType<GameControllerTable>().Single().textWord;
             Host.Tap(clothes[0].transform.position.x, clothes[0].transform.position.y);
             Host.Wait(0.6f);
+            Assert.Equal(2.2f, clothes[0].transform.localScale.x, 2);
             Assert.Equal(Scenes.clotheNames[order[0]], word.text);
             Assert.Equal(Scenes.clotheNames[order[0]], Object.FindObjectsOfType<GameControllerTable>().Single().audioSource.clip.name);
             Host.Wait(2f);
