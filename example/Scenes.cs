@@ -74,13 +74,10 @@ namespace Example
 
         static T Text<T>(string name, Transform parent, float x, float y, string nameID = null) where T : TMP_Text
         {
-            GameObject go = nameID == null ? Node(name, parent, x, y, typeof(T)) : Panel(name, parent, x, y, 600, 80);
-            if (nameID != null)
-            {
-                go.AddComponent<T>();
-                go.AddComponent<MultilanguageText>().nameID = nameID;
-            }
-            return go.GetComponent<T>();
+            GameObject go = nameID == null ? Node(name, parent, x, y) : Panel(name, parent, x, y, 600, 80);
+            T text = go.AddComponent<T>();
+            if (nameID != null) go.AddComponent<MultilanguageText>().nameID = nameID;
+            return text;
         }
 
         static void BuildIntro()

@@ -208,7 +208,7 @@ namespace UnityEngine
         }
 
         /// <summary>Stops the coroutines of destroyed or deactivated objects.</summary>
-        internal static void StopCoroutinesOf(object changed)
+        internal static void StopInactiveCoroutines()
             => coroutines.RemoveAll(c => !c.owner || !c.owner.gameObject.activeInHierarchy);
 
         static bool Ready(Coroutine co)

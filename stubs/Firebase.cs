@@ -36,7 +36,7 @@ namespace Firebase.RemoteConfig
 
         public static Task FetchAsync(TimeSpan cacheExpiration)
         {
-            lock (serverValues) fetched = new Dictionary<string, string>(serverValues);
+            fetched = new Dictionary<string, string>(serverValues);
             Info.LastFetchStatus = LastFetchStatus.Success;
             return Task.CompletedTask;
         }

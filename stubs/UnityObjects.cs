@@ -134,7 +134,7 @@ namespace UnityEngine
             bool was = activeInHierarchy;
             active = value;
             if (!was && activeInHierarchy) Wake();
-            else if (was && !activeInHierarchy) Engine.StopCoroutinesOf(this);
+            else if (was && !activeInHierarchy) Engine.StopInactiveCoroutines();
         }
 
         /// <summary>Awake (once) and OnEnable for every behaviour that is now active in the hierarchy.</summary>
@@ -155,7 +155,7 @@ namespace UnityEngine
             if (c is MonoBehaviour mb && mb.awoken) Engine.Call(mb, "OnDestroy");
             c.destroyed = true;
             components.Remove(c);
-            Engine.StopCoroutinesOf(c);
+            Engine.StopInactiveCoroutines();
         }
 
         internal void DestroyTree(bool detach)
