@@ -34,9 +34,9 @@ public class ChangeScene : MonoBehaviour
 		}
 
 		if (hasFadeTransition) {
-			// Fade must be assigned when hasFadeTransition is set; this line throws on null before
-			// the log can run.
-			fade = fade.GetComponent<FadeTransition> ();
+			if (fade) {
+				fade = fade.GetComponent<FadeTransition> ();
+			}
 
 			if (!fade) {
 				Debug.LogError ("Add FadeTransition obj, or unselect hasFadeTransition");

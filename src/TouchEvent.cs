@@ -74,12 +74,16 @@ public class TouchEvent: MonoBehaviour
 
 		raycastHit2D = Physics2D.Raycast(touchPosition, Vector2.zero);
 
-		// Lifting outside the object leaves fingerId set, so began events are ignored until a
-		// later ended or pressed event clears it.
+		// Lifting outside the object ends the touch as sliding off does, without a click.
 		if(raycastHit2D && raycastHit2D.transform.gameObject.name == gameObject.name)
 		{
 			onTouchEnded.Invoke();
 			onTouchClick.Invoke();
+
+			fingerId = -1;
+		}
+		else {
+			onTouchEnded.Invoke();
 
 			fingerId = -1;
 		}

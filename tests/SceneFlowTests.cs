@@ -112,6 +112,15 @@ namespace Tests
             Engine.Step();
             fromCode.load("First");
             Assert.Equal(0, Engine.loadedScene);
+
+            var log = new System.IO.StringWriter();
+            System.IO.TextWriter console = System.Console.Out;
+            System.Console.SetOut(log);
+            ChangeScene unfaded = Make<ChangeScene>("menu", c => { c.hasFadeTransition = true; c.sound = AudioClip.Create("click", 8000, 1, 8000, false); });
+            Engine.Step();
+            System.Console.SetOut(console);
+            Assert.Contains("Add FadeTransition obj, or unselect hasFadeTransition", log.ToString());
+            Assert.True(unfaded.GetComponent<AudioSource>());
         }
 
         static void FadeCycle(System.Func<bool> begin, System.Action<System.Action> onFadeOut, System.Action<System.Action> onComplete, GameObject go)

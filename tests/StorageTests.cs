@@ -84,6 +84,14 @@ namespace Tests
             Assert.True(items.getItem(items.getIndexSelected()));
             Assert.Equal(new[] { 1, 1, 1 }, items.getItems());
             Assert.False(items.activeItemRandom());
+
+            var wrapping = new StorageItems("wrap", 5);
+            foreach (int id in new[] { 2, 4, 5 }) wrapping.activeItemId(true, id);
+            int seed = 0;
+            while (new System.Random(seed).Next(1, 6) < 4) seed++;
+            Random.InitState(seed);
+            Assert.True(wrapping.activeItemRandom());
+            Assert.Equal(new[] { 1, 1, 1, 1, 1 }, wrapping.getItems());
         }
     }
 }

@@ -74,7 +74,10 @@ namespace Tests
             Touch(0, 5, 0, TouchPhase.Moved);
             Touch(0, 2, 0, TouchPhase.Began);
             Touch(0, 2, 0, TouchPhase.Ended);
-            Assert.Equal(new[] { "began", "pressed", "ended", "began", "ended", "click" }, seen);
+            Touch(0, 2, 0, TouchPhase.Began);
+            Touch(0, 5, 0, TouchPhase.Ended);
+            Touch(0, 2, 0, TouchPhase.Began);
+            Assert.Equal(new[] { "began", "pressed", "ended", "began", "ended", "click", "began", "ended", "began" }, seen);
         }
 
         [Fact]

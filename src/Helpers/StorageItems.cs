@@ -213,7 +213,7 @@ namespace Helpers
                     if (!isActive)
                     {
                         // Wraps round to the lower ids.
-                        for (int i = 1; i < newValue; i++)
+                        for (int i = 1, last = newValue; i < last; i++)
                         {
                             newValue = i;
                             item = prefix + newValue;
