@@ -76,12 +76,6 @@ namespace UnityEngine
         public static void Step(float deltaTime = 1 / 60f)
         {
             mainThread = Environment.CurrentManagedThreadId;
-            while (startedElsewhere.TryDequeue(out Coroutine co))
-                if (co.owner && co.owner.gameObject.activeInHierarchy)
-                {
-                    coroutines.Add(co);
-                    Advance(co);
-                }
             Time.frameCount++;
             clock += deltaTime;
             Time.time = (float)clock;
@@ -101,6 +95,14 @@ namespace UnityEngine
                 if (mb.started && Alive(mb)) Call(mb, "Update");
             foreach (Coroutine co in coroutines.ToArray())
                 if (coroutines.Contains(co) && Ready(co)) Advance(co);
+            // Coroutines started from other threads begin where the frame runs its coroutines, once their object has started.
+            for (int waiting = startedElsewhere.Count; waiting > 0 && startedElsewhere.TryDequeue(out Coroutine co); waiting--)
+                if (co.owner && co.owner.gameObject.activeInHierarchy && !co.owner.started) startedElsewhere.Enqueue(co);
+                else if (co.owner && co.owner.gameObject.activeInHierarchy)
+                {
+                    coroutines.Add(co);
+                    Advance(co);
+                }
             foreach (Timer timer in invokes.Where(t => t.at <= Time.time).OrderBy(t => t.at).ToList())
             {
                 invokes.Remove(timer);
