@@ -97,12 +97,12 @@ namespace UnityEngine
                 if (coroutines.Contains(co) && Ready(co)) Advance(co);
             // Coroutines started from other threads begin where the frame runs its coroutines, once their object has started.
             for (int waiting = startedElsewhere.Count; waiting > 0 && startedElsewhere.TryDequeue(out Coroutine co); waiting--)
-                if (co.owner && co.owner.gameObject.activeInHierarchy && !co.owner.started) startedElsewhere.Enqueue(co);
-                else if (co.owner && co.owner.gameObject.activeInHierarchy)
-                {
-                    coroutines.Add(co);
-                    Advance(co);
-                }
+            {
+                if (!co.owner || !co.owner.gameObject.activeInHierarchy) continue;
+                if (!co.owner.started) { startedElsewhere.Enqueue(co); continue; }
+                coroutines.Add(co);
+                Advance(co);
+            }
             foreach (Timer timer in invokes.Where(t => t.at <= Time.time).OrderBy(t => t.at).ToList())
             {
                 invokes.Remove(timer);
