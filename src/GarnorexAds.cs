@@ -123,7 +123,7 @@ public class GarnorexAds : MonoBehaviour
 
             FirebaseRemoteConfig.SetDefaults(defaults);
             // A zero cache expiration asks for fresh values on every launch.
-            FirebaseRemoteConfig.FetchAsync(System.TimeSpan.Zero).ContinueWith(FetchComplete);
+            FirebaseRemoteConfig.FetchAsync(System.TimeSpan.Zero).ContinueWith(FetchComplete, TaskScheduler.FromCurrentSynchronizationContext());
         }
     }
 

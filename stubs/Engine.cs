@@ -7,6 +7,7 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 
 namespace UnityEngine
 {
@@ -19,7 +20,7 @@ namespace UnityEngine
         internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
         internal static readonly List<Timer> invokes = new List<Timer>();
         internal static int building;
-        static readonly ConcurrentQueue<Coroutine> startedElsewhere = new ConcurrentQueue<Coroutine>();
+        static readonly FrameContext context = new FrameContext();
         static readonly Dictionary<int, (string name, Action build)> scenes = new Dictionary<int, (string, Action)>();
         static readonly List<Touch> nextTouches = new List<Touch>();
         static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
@@ -38,7 +39,7 @@ namespace UnityEngine
         /// <summary>Runs build as a scene file would: objects made in it get Awake when it ends.</summary>
         public static void Build(Action build)
         {
-            mainThread = Environment.CurrentManagedThreadId;
+            MainThread();
             building++;
             try { build(); }
             finally { building--; }
@@ -75,7 +76,7 @@ namespace UnityEngine
         /// <summary>One frame.</summary>
         public static void Step(float deltaTime = 1 / 60f)
         {
-            mainThread = Environment.CurrentManagedThreadId;
+            MainThread();
             Time.frameCount++;
             clock += deltaTime;
             Time.time = (float)clock;
@@ -83,6 +84,7 @@ namespace UnityEngine
             Input.touches = nextTouches.ToArray();
             nextTouches.Clear();
 
+            int posted = context.posted.Count;
             List<MonoBehaviour> live = Behaviours();
             foreach (MonoBehaviour mb in live)
                 if (!mb.started && Alive(mb))
@@ -95,14 +97,9 @@ namespace UnityEngine
                 if (mb.started && Alive(mb)) Call(mb, "Update");
             foreach (Coroutine co in coroutines.ToArray())
                 if (coroutines.Contains(co) && Ready(co)) Advance(co);
-            // Coroutines started from other threads begin where the frame runs its coroutines, once their object has started.
-            for (int waiting = startedElsewhere.Count; waiting > 0 && startedElsewhere.TryDequeue(out Coroutine co); waiting--)
-            {
-                if (!co.owner || !co.owner.gameObject.activeInHierarchy) continue;
-                if (!co.owner.started) { startedElsewhere.Enqueue(co); continue; }
-                coroutines.Add(co);
-                Advance(co);
-            }
+            // Work posted to the main thread before this frame began runs where the frame runs its coroutines.
+            for (; posted > 0 && context.posted.TryDequeue(out (SendOrPostCallback callback, object state) work); posted--)
+                work.callback(work.state);
             foreach (Timer timer in invokes.Where(t => t.at <= Time.time).OrderBy(t => t.at).ToList())
             {
                 invokes.Remove(timer);
@@ -117,14 +114,14 @@ namespace UnityEngine
         /// <summary>Destroys everything, kept objects too, and clears time, input, tweens and, unless kept, prefs.</summary>
         public static void Reset(bool keepPrefs = false)
         {
-            mainThread = Environment.CurrentManagedThreadId;
+            MainThread();
             foreach (GameObject root in objects.Where(g => g.transform.parent == null).ToList())
                 if (root) root.DestroyTree(true);
             objects.Clear();
             pendingAwake.Clear();
             coroutines.Clear();
             invokes.Clear();
-            while (startedElsewhere.TryDequeue(out _)) { }
+            context.posted.Clear();
             nextTouches.Clear();
             Input.touches = new Touch[0];
             Input.held = false;
@@ -138,6 +135,19 @@ namespace UnityEngine
             if (!keepPrefs) PlayerPrefs.DeleteAll();
             DG.Tweening.DOTween.Clear();
             Physics2D.contacts.Clear();
+        }
+
+        /// <summary>The calling thread runs the frames and holds the engine's SynchronizationContext.</summary>
+        static void MainThread()
+        {
+            mainThread = Environment.CurrentManagedThreadId;
+            SynchronizationContext.SetSynchronizationContext(context);
+        }
+
+        sealed class FrameContext : SynchronizationContext
+        {
+            internal readonly ConcurrentQueue<(SendOrPostCallback, object)> posted = new ConcurrentQueue<(SendOrPostCallback, object)>();
+            public override void Post(SendOrPostCallback callback, object state) => posted.Enqueue((callback, state));
         }
 
         static bool Alive(MonoBehaviour mb) => mb && mb.enabled && mb.gameObject.activeInHierarchy;
@@ -197,13 +207,10 @@ namespace UnityEngine
 
         internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string name)
         {
+            if (Environment.CurrentManagedThreadId != mainThread)
+                throw new InvalidOperationException("StartCoroutine can only be called from the main thread.");
             var co = new Coroutine { owner = owner, name = name };
             co.stack.Push(routine);
-            if (Environment.CurrentManagedThreadId != mainThread)
-            {
-                startedElsewhere.Enqueue(co);
-                return co;
-            }
             coroutines.Add(co);
             Advance(co);
             return co;

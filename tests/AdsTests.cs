@@ -46,7 +46,7 @@ namespace Tests
             });
         }
 
-        /// <summary>Steps frames until done, or for at most the given real time (fetches and downloads run on other threads).</summary>
+        /// <summary>Steps frames until done, or for at most the given real time (downloads run on other threads).</summary>
         static void Until(Func<bool> done, int milliseconds = 5000)
         {
             var clock = Stopwatch.StartNew();

@@ -1,6 +1,5 @@
 using System.Net;
 using System.Reflection;
-using System.Threading;
 using AdsNetwork;
 using Firebase.RemoteConfig;
 using Model;
@@ -16,9 +15,6 @@ namespace Tests
     {
         public static void Start(bool keepPrefs = false)
         {
-            // The remote config fetch of an earlier test finishes on the thread pool before this one starts.
-            ThreadPool.SetMinThreads(16, 16);
-            SpinWait.SpinUntil(() => ThreadPool.PendingWorkItemCount == 0, 2000);
             Engine.Reset(keepPrefs);
             WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:9");
             FirebaseRemoteConfig.Reset();
