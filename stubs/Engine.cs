@@ -129,6 +129,7 @@ namespace UnityEngine
             scenes.Clear();
             loadedScene = -1;
             installedPackages.Clear();
+            Application.systemLanguage = SystemLanguage.English;
             clock = 0;
             Time.time = 0;
             Time.frameCount = 0;

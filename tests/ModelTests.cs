@@ -42,6 +42,11 @@ namespace Tests
             Fresh.Model();
             Assert.Equal(MultilanguageManager.SPA, MultilanguageManager.instance.language());
             Assert.Equal("Toca tu ropa", Text("table_title").text);
+
+            Fresh.Start();
+            Application.systemLanguage = SystemLanguage.Spanish;
+            Engine.Build(() => new GameObject("manager", typeof(MultilanguageManager)).GetComponent<MultilanguageManager>().langs = new[] { (int)SystemLanguage.English, (int)SystemLanguage.Spanish });
+            Assert.Equal("¡Escanea la ropa!", MultilanguageManager.instance.getText("scan_clothes"));
         }
 
         [Fact]

@@ -39,7 +39,7 @@ namespace Model
             if (instance == null)
             {
                 instance = this;
-                Init();
+                Init(langs);
             }
             else
             {
@@ -49,8 +49,8 @@ namespace Model
             DontDestroyOnLoad(gameObject);
         }
         /// <summary>
-        /// Runs once per process. It creates its own object, sets langs (DEFAULT_LANGS when null)
-        /// and loads data only if no instance exists yet.
+        /// Runs once per process. It creates its own object if no instance exists yet, then sets
+        /// langs (DEFAULT_LANGS when null) and loads data.
         /// </summary>
         public static void Init(int[] langs = null)
         {
@@ -63,10 +63,10 @@ namespace Model
                 GameObject myGO = new GameObject();
                 myGO.name = "[MultilanguageText]";
                 instance = myGO.AddComponent<MultilanguageManager>();
-                instance.langs = langs != null ? langs : DEFAULT_LANGS;
-                instance.loadLenguagePreference();
-                instance.loadData();
             }
+            instance.langs = langs != null ? langs : DEFAULT_LANGS;
+            instance.loadLenguagePreference();
+            instance.loadData();
         }
 
         public void loadLenguagePreference()
