@@ -39,8 +39,7 @@ public class TouchEvent: MonoBehaviour
 
 		raycastHit2D = Physics2D.Raycast(touchPosition, Vector2.zero);
 
-		// Matches by object name, so any object sharing this name also counts as a hit.
-		if(raycastHit2D && raycastHit2D.transform.gameObject.name == gameObject.name)
+		if(raycastHit2D && raycastHit2D.transform.gameObject == gameObject)
 		{
 			onTouchBegan.Invoke();
 			fingerId = touchFingerId;
@@ -55,7 +54,7 @@ public class TouchEvent: MonoBehaviour
 
 		raycastHit2D = Physics2D.Raycast(touchPosition, Vector2.zero);
 
-		if(raycastHit2D && raycastHit2D.transform.gameObject.name == gameObject.name)
+		if(raycastHit2D && raycastHit2D.transform.gameObject == gameObject)
 		{
 			onTouchPressed.Invoke();
 		}
@@ -75,7 +74,7 @@ public class TouchEvent: MonoBehaviour
 		raycastHit2D = Physics2D.Raycast(touchPosition, Vector2.zero);
 
 		// Lifting outside the object ends the touch as sliding off does, without a click.
-		if(raycastHit2D && raycastHit2D.transform.gameObject.name == gameObject.name)
+		if(raycastHit2D && raycastHit2D.transform.gameObject == gameObject)
 		{
 			onTouchEnded.Invoke();
 			onTouchClick.Invoke();

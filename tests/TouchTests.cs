@@ -68,6 +68,7 @@ namespace Tests
             touch.onTouchPressed.AddListener(() => seen.Add("pressed"));
             touch.onTouchEnded.AddListener(() => seen.Add("ended"));
             touch.onTouchClick.AddListener(() => seen.Add("click"));
+            Touchable("key", -2, 0, typeof(TouchEvent)).GetComponent<TouchEvent>().onTouchBegan.AddListener(() => seen.Add("twin"));
             Touch(0, 5, 0, TouchPhase.Began);
             Touch(0, 2, 0, TouchPhase.Began);
             Touch(0, 2.2f, 0, TouchPhase.Moved);
