@@ -9,8 +9,8 @@ public class SoundTransition : MonoBehaviour
     AudioSource soundSource;
     bool isInit;
 
-    // Start is called before the first frame update
-    void Start()
+    // Awake runs before setSound and playSound can be called, so it never replaces their source
+    void Awake()
     {
         isInit = false;
         if (sound != null)

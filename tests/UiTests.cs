@@ -192,14 +192,12 @@ namespace Tests
         {
             Engine.RegisterScene(0, "Next", () => new GameObject("next"));
             GameObject box = null;
-            SoundTransition sound = null;
             Engine.Build(() =>
             {
                 Fresh.Camera();
                 box = Sprite("box", 1, 1, 2, typeof(SetSortingLayer));
                 box.GetComponent<SetSortingLayer>().MySortingLayer = "Front";
                 box.GetComponent<SetSortingLayer>().MySortingOrderInLayer = 4;
-                sound = new GameObject("sound").AddComponent<SoundTransition>();
             });
             Engine.Step();
             Assert.Equal(-GameData.topLimit.x, GameData.bottomLimit.x, 3);
@@ -209,6 +207,7 @@ namespace Tests
             box.Right();
             Assert.Equal(new Vector3(1280 / 720f * 5 + 2, 1, 0), box.transform.position);
 
+            var sound = new GameObject("sound").AddComponent<SoundTransition>();
             sound.setSound(AudioClip.Create("door", 8000, 1, 8000, false));
             sound.playSound();
             SceneManager.LoadScene(0);
