@@ -212,6 +212,12 @@ public class GarnorexAds : MonoBehaviour
                         {
                             WWW www = new WWW("http://appicons.example/assets/api/" + getFirebasePanelString(counter) + ".png");
                             yield return www;
+                            // A failed download is skipped, so no placeholder is shown or cached.
+                            if (!string.IsNullOrEmpty(www.error))
+                            {
+                                packageApp = getFirebasePanelString(++counter);
+                                continue;
+                            }
                             Texture2D texture = www.texture;
                             Rect rec = new Rect(0, 0, texture.width, texture.height);
 

@@ -351,6 +351,8 @@ namespace UnityEngine
 
         public bool isDone => download.IsCompleted;
         public byte[] bytes => download.IsCompletedSuccessfully ? download.Result : null;
+        /// <summary>Why the download failed (an error status or no connection), else null.</summary>
+        public string error => download.IsFaulted ? download.Exception.InnerException.Message : null;
 
         public Texture2D texture
         {

@@ -96,7 +96,7 @@ namespace Tests
         {
             File.WriteAllBytes(Path.Combine(Application.persistentDataPath, "com.mineza.toy.png"), new Texture2D(24, 24).EncodeToPNG());
             Engine.installedPackages.Add("com.mineza.babyphonetoy");
-            FirebaseRemoteConfig.serverValues["ads_panels"] = "n.0|m.newgame|n.13|i.toy|n.2|x.5";
+            FirebaseRemoteConfig.serverValues["ads_panels"] = "n.0|m.newgame|n.13|i.toy|n.2|x.5|m.gone";
             Scene();
             Until(() => slots[3].sprite != null);
 
@@ -107,6 +107,7 @@ namespace Tests
             Assert.Equal(24, slots[2].sprite.texture.width);
             Assert.Equal(ads.spritesAppIcons[5], slots[3].sprite);
             Assert.False(slots[4].gameObject.activeSelf);
+            Assert.False(File.Exists(Path.Combine(Application.persistentDataPath, "com.garnorex.gone.png")));
             Assert.DoesNotContain(server.requests, url => url.Contains("toy"));
 
             ads.openMoreApps(1);
