@@ -41,9 +41,6 @@ public class ModalAnimation : MonoBehaviour {
 		// The starting position is the resting spot both tweens return to.
 		transformPositionOrigin = transform.position;
 
-		tweener.SetId ("general_ui_" + this.gameObject.name);	
-
-
 		if (enterSound != null) {
 			enterAudio = gameObject.AddComponent<AudioSource> ();
 			enterAudio.clip = enterSound;
@@ -69,6 +66,7 @@ public class ModalAnimation : MonoBehaviour {
 
 		tweener = transform.DOMove (transformPositionOrigin, enterDuration);
 		tweener.SetEase (enterEase);
+		tweener.SetId ("general_ui_" + this.gameObject.name);
 		tweener.OnComplete (isEntranceComplete);
 
 		if (delay > 0) {
@@ -143,9 +141,11 @@ public class ModalAnimation : MonoBehaviour {
 		// same place.
 		transform.position = transformPositionOrigin;
 
+		transform.DOKill ();
 		tweener = transform.DOMove (newPos, exitDuration);
 		tweener.OnComplete (forceHide);
 		tweener.SetEase (exitEase);
+		tweener.SetId ("general_ui_" + this.gameObject.name);
 	}
 
 	void forceHide(){

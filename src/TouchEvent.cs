@@ -48,7 +48,7 @@ public class TouchEvent: MonoBehaviour
 
 	void touchPressed(int touchFingerId, Vector2 touchPosition)
 	{
-		if (fingerId == -1) {
+		if (fingerId != touchFingerId) {
 			return;
 		}
 
@@ -67,7 +67,7 @@ public class TouchEvent: MonoBehaviour
 
 	void touchEnded(int touchFingerId, Vector2 touchPosition)
 	{
-		if (fingerId == -1) {
+		if (fingerId != touchFingerId) {
 			return;
 		}
 
