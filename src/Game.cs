@@ -3,8 +3,8 @@ using UnityEngine;
 public class Game : MonoBehaviour
 {
     public const int MINIGAME_MAIN = 0;
-    public const int MINIGAME_PUZZLE = 1;
-    public const int MINIGAME_RUNNER = 2;
+    public const int MINIGAME_MARKET = 1;
+    public const int MINIGAME_TABLE = 2;
 
     /// <summary>
     /// Static and starting at -1, so the first selectGame call is never skipped.

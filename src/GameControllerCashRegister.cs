@@ -11,7 +11,7 @@ public class GameControllerCashRegister : MinigameBaseController
 
     public override void Init()
     {
-        int[] clothesIds = Helpers.Tools.GenerateConsecutiveNumbers(0, transform.parent.GetChild(Game.MINIGAME_PUZZLE).GetComponent<GameControllerMarket>().clothes.Length);
+        int[] clothesIds = Helpers.Tools.GenerateConsecutiveNumbers(0, transform.parent.GetChild(Game.MINIGAME_MARKET).GetComponent<GameControllerMarket>().clothes.Length);
         Helpers.Tools.ShuffleNumbers(clothesIds);
         int total = Random.Range(1, Mathf.Min(clotheSequence.Length, clothesIds.Length) + 1);
 
@@ -21,7 +21,7 @@ public class GameControllerCashRegister : MinigameBaseController
             clotheSequenceCopy[i] = clotheSequence[i];
         }
 
-        transform.parent.GetComponent<Game>().selectGame(Game.MINIGAME_PUZZLE);
+        transform.parent.GetComponent<Game>().selectGame(Game.MINIGAME_MARKET);
     }
 
     public override void Exit()

@@ -261,12 +261,12 @@ public class GameControllerMarket : MinigameBaseController
                 billMoved = null;
 
                 // Once the total has been paid down to zero, the game fades out and switches to
-                // the runner minigame.
+                // the table minigame.
                 if(displayValue == 0)
                 {
                     fadeTransition.BeginFade();
                     fadeTransition.onFadeOut(() => {
-                        transform.parent.GetComponent<Game>().selectGame(Game.MINIGAME_RUNNER);
+                        transform.parent.GetComponent<Game>().selectGame(Game.MINIGAME_TABLE);
                     });
                 }
             });

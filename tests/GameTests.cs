@@ -60,7 +60,7 @@ namespace Tests
             Assert.InRange(order.Length, 1, 5);
             Assert.Equal(order.Length, order.Distinct().Count());
             Assert.All(order, id => Assert.InRange(id, 0, Scenes.clotheNames.Length - 1));
-            Assert.Equal(1, Game.game);
+            Assert.Equal(Game.MINIGAME_MARKET, Game.game);
             Assert.True(market.gameObject.activeSelf);
             Assert.False(GameObject.Find("CashRegister"));
             AudioSource music = MusicManager.instance.GetComponent<AudioSource>();
@@ -155,9 +155,9 @@ namespace Tests
                 Host.Wait(0.6f);
                 Assert.Equal("$" + total, Display());
             }
-            Assert.Equal(1, Game.game);
+            Assert.Equal(Game.MINIGAME_MARKET, Game.game);
             Host.Wait(1.3f);
-            Assert.Equal(2, Game.game);
+            Assert.Equal(Game.MINIGAME_TABLE, Game.game);
             Assert.False(market.gameObject.activeSelf);
             Assert.True(GameObject.Find("Table"));
         }
