@@ -533,7 +533,7 @@ public class GameControllerMarket : MinigameBaseController
         }
         else
         {
-            GameObject clothe = Instantiate(clothes[GameControllerCashRegister.clotheSequence[counterClothes]], itemsParent) as GameObject;
+            GameObject clothe = Instantiate(clothes[GameControllerCashRegister.clotheSequence[counterClothes]], itemsParent);
             clothe.GetComponent<Clothes>().setClotheID(GameControllerCashRegister.clotheSequence[counterClothes]);
             // The collider is solid while the item slides in and becomes a trigger on arrival, so
             // it can only be scanned after it stops.

@@ -66,7 +66,7 @@ public class GameControllerTable : MinigameBaseController
             {
                 yield return new WaitForSeconds(0.25f);
 
-                TableClothe clothe = Instantiate(clothes[GameControllerCashRegister.clotheSequenceCopy[i]], parentToys.transform) as TableClothe;
+                TableClothe clothe = Instantiate(clothes[GameControllerCashRegister.clotheSequenceCopy[i]], parentToys.transform);
                 clothe.gameObject.SetActive(true);
                 clothe.setOnTouchCallback(onTouchClothe);
                 clothe.setID(GameControllerCashRegister.clotheSequenceCopy[i]);

@@ -51,8 +51,6 @@ public class ScrollZoom : MonoBehaviour {
 		foreach (Transform child in content.transform) {
 
 			panelSizes[i++] = child.localScale;
-
-			Button button = child.GetComponent<Button> ();
 		}
 
 		defaultPosition ();

@@ -270,9 +270,7 @@ namespace Helpers
 
         public bool getItem(string name)
         {
-            bool state = false;
-            state = items[getIndexWithName(name)] != 0;
-            return state;
+            return items[getIndexWithName(name)] != 0;
         }
 
         public int getStateItemIndex(int index)

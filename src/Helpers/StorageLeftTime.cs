@@ -63,10 +63,8 @@ namespace Helpers
 
         public int getMinLeftTime()
         {
-            float tmpLeftTime = calculeLeftTime();
-
             // Rounds up: 61 seconds left reads as 2 minutes, and 0 reads as 0.
-            return Mathf.CeilToInt(tmpLeftTime / 60);
+            return Mathf.CeilToInt(calculeLeftTime() / 60);
         }
 
         /// <summary>
