@@ -58,7 +58,7 @@ namespace Tests
         }
 
         [Fact]
-        public void A1_InterstitialAndBannerRulesAndPremium()
+        public void InterstitialAndBannerRulesAndPremium()
         {
             Scene();
             Assert.True(GarnorexAds.admobIsLoaded);
@@ -92,7 +92,7 @@ namespace Tests
         }
 
         [Fact]
-        public void A2_MoreAppsPanelFromTheRemoteList()
+        public void MoreAppsPanelFromTheRemoteList()
         {
             File.WriteAllBytes(Path.Combine(Application.persistentDataPath, "com.mineza.toy.png"), new Texture2D(24, 24).EncodeToPNG());
             Engine.installedPackages.Add("com.mineza.babyphonetoy");
@@ -124,7 +124,7 @@ namespace Tests
         }
 
         [Fact]
-        public void A2_ButtonHidesWithNoAcceptedAppOrNoInternet()
+        public void ButtonHidesWithNoAcceptedAppOrNoInternet()
         {
             Engine.installedPackages.Add("com.mineza.babyphonetoy");
             FirebaseRemoteConfig.serverValues["ads_panels"] = "n.13|n.2";
@@ -142,7 +142,7 @@ namespace Tests
         }
 
         [Fact]
-        public void H6_InstalledAppAndInternetCheck()
+        public void InstalledAppAndInternetCheck()
         {
             Assert.False(Tools.checkPackageAppIsPresent("com.mineza.babycar"));
             Engine.installedPackages.Add("com.mineza.babycar");

@@ -54,7 +54,7 @@ namespace Tests
         }
 
         [Fact]
-        public void G1_ARoundStartsWithAnOrderTheMarketMusicAndAnInterstitial()
+        public void ARoundStartsWithAnOrderTheMarketMusicAndAnInterstitial()
         {
             int[] order = Order();
             Assert.InRange(order.Length, 1, 5);
@@ -69,7 +69,7 @@ namespace Tests
         }
 
         [Fact]
-        public void G2_ScannedClothesAddTheirPricesAndGoIntoTheBag()
+        public void ScannedClothesAddTheirPricesAndGoIntoTheBag()
         {
             int[] order = Order();
             Host.Drag(-1.2f, 1f, -4.3f, 1f);
@@ -97,7 +97,7 @@ namespace Tests
         }
 
         [Fact]
-        public void G3_CalculatorKeys()
+        public void CalculatorKeys()
         {
             foreach (string key in new[] { "1", "2", "point", "5", "plus", "3", "plus" }) TapAt("key-" + key);
             Assert.Equal("$15.50", Display());
@@ -108,7 +108,7 @@ namespace Tests
         }
 
         [Fact]
-        public void G4_CashBoxCardAndDrawerBills()
+        public void CashBoxCardAndDrawerBills()
         {
             TapAt("key-7");
             Host.Tap(3.4f, -0.8f);
@@ -138,7 +138,7 @@ namespace Tests
         }
 
         [Fact]
-        public void G5_PayingWithTheWalletsBillsLeadsToTheTable()
+        public void PayingWithTheWalletsBillsLeadsToTheTable()
         {
             float total = ScanAll();
             Host.Wait(2.6f);
@@ -163,7 +163,7 @@ namespace Tests
         }
 
         [Fact]
-        public void G6_TheTableShowsAndNamesTheBoughtClothes()
+        public void TheTableShowsAndNamesTheBoughtClothes()
         {
             ScanAll();
             PayAll();

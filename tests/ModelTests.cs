@@ -24,7 +24,7 @@ namespace Tests
         }
 
         [Fact]
-        public void M1_TextsFollowTheLanguageAndTheChoiceIsKept()
+        public void TextsFollowTheLanguageAndTheChoiceIsKept()
         {
             Fresh.Model();
             TextMeshPro title = Text("scan_clothes");
@@ -50,7 +50,7 @@ namespace Tests
         }
 
         [Fact]
-        public void M2_StringsByGroupAndIndexInTheCurrentLanguage()
+        public void StringsByGroupAndIndexInTheCurrentLanguage()
         {
             Fresh.Model();
             Assert.Equal("three", MultilanguageStrings.instance.getText("numbers", 3));
@@ -60,7 +60,7 @@ namespace Tests
         }
 
         [Fact]
-        public void M3_SoundsByGroupAndIndexInTheCurrentLanguage()
+        public void SoundsByGroupAndIndexInTheCurrentLanguage()
         {
             Fresh.Model();
             AudioClip clip = MultilanguageSounds.instance.getSound("toyNames", 0);
@@ -89,7 +89,7 @@ namespace Tests
             => Enumerable.Range(0, 10).First(n => MultilanguageStrings.instance.getText("numbers", n) == text.text.TrimEnd(','));
 
         [Fact]
-        public void M5_ParentGateUnlocksOnTheRightOrderAndClosesAfterThreeMistakes()
+        public void ParentGateUnlocksOnTheRightOrderAndClosesAfterThreeMistakes()
         {
             Fresh.Model();
             var (gate, texts) = Gate();

@@ -21,7 +21,7 @@ namespace Tests
         }
 
         [Fact]
-        public void M4_MusicTracksFadesVolumeMuteAndEnabledKept()
+        public void MusicTracksFadesVolumeMuteAndEnabledKept()
         {
             AudioSource source = Music();
             Assert.True(source.isPlaying && source.loop);

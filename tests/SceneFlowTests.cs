@@ -29,7 +29,7 @@ namespace Tests
             => target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
 
         [Fact]
-        public void F1_IntroLoadsSceneOneAfterItsAnimation()
+        public void IntroLoadsSceneOneAfterItsAnimation()
         {
             Engine.LoadScene(0);
             Make<Intro>("intro");
@@ -41,7 +41,7 @@ namespace Tests
         }
 
         [Fact]
-        public void F2_SceneLoaderBlinksThenLoadsItsScene()
+        public void SceneLoaderBlinksThenLoadsItsScene()
         {
             Engine.LoadScene(0);
             Image image = Make<Image>("loading");
@@ -56,7 +56,7 @@ namespace Tests
         }
 
         [Fact]
-        public void F3_LoadScreenLoadsThroughItsChangeSceneAndHides()
+        public void LoadScreenLoadsThroughItsChangeSceneAndHides()
         {
             Engine.LoadScene(0);
             bool hidden = false;
@@ -74,7 +74,7 @@ namespace Tests
         }
 
         [Fact]
-        public void F4_ChangeSceneOnClickWithFadeAndFromCode()
+        public void ChangeSceneOnClickWithFadeAndFromCode()
         {
             Engine.LoadScene(0);
             int before = 0;
@@ -143,7 +143,7 @@ namespace Tests
         }
 
         [Fact]
-        public void F5_FadesCoverCallBackAndEnd()
+        public void FadesCoverCallBackAndEnd()
         {
             FadeLocalTransition local = Make<FadeLocalTransition>("local-fade");
             FadeCycle(local.BeginFade, c => local.onFadeOut(() => c()), c => local.onFadeComplete(() => c()), local.gameObject);

@@ -9,7 +9,7 @@ namespace Tests
         public StorageTests() => Fresh.Start();
 
         [Fact]
-        public void H1_RecordKeepsTheBestAndIncreaseAdds()
+        public void RecordKeepsTheBestAndIncreaseAdds()
         {
             var record = new StorageRecord("best");
             Assert.Equal(50f, record.updateRecord(50));
@@ -19,7 +19,7 @@ namespace Tests
         }
 
         [Fact]
-        public void H2_PointsAddOverwriteAndNotify()
+        public void PointsAddOverwriteAndNotify()
         {
             var points = new StoragePoints();
             float seen = -1;
@@ -32,7 +32,7 @@ namespace Tests
         }
 
         [Fact]
-        public void H3_LeftTimeCountsDownOnceAcrossReads()
+        public void LeftTimeCountsDownOnceAcrossReads()
         {
             var leftTime = new StorageLeftTime(5);
             Assert.True(leftTime.isTimeForPrize());
@@ -46,7 +46,7 @@ namespace Tests
         }
 
         [Fact]
-        public void H4_SimpleItemsPackBitsInGroupsOf32()
+        public void SimpleItemsPackBitsInGroupsOf32()
         {
             var items = new StorageSimpleItems("flags", 40);
             items.activeItem(40);
@@ -60,7 +60,7 @@ namespace Tests
         }
 
         [Fact]
-        public void H5_ItemsByIdIndexAndName()
+        public void ItemsByIdIndexAndName()
         {
             var items = new StorageItems(4);
             Assert.True(items.getItem(0));
@@ -76,7 +76,7 @@ namespace Tests
         }
 
         [Fact]
-        public void H5_RandomItemActivatesAFreeOneAndSelectsIt()
+        public void RandomItemActivatesAFreeOneAndSelectsIt()
         {
             var items = new StorageItems(3);
             Assert.True(items.activeItemRandom());

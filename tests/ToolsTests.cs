@@ -11,7 +11,7 @@ namespace Tests
         public ToolsTests() => Fresh.Start();
 
         [Fact]
-        public void H6_ColourAngleCapitalNumbersShuffle()
+        public void ColourAngleCapitalNumbersShuffle()
         {
             Color c = Tools.hexToColor("#FF8000");
             Assert.Equal((1f, 128 / 255f, 0f, 1f), (c.r, c.g, c.b, c.a));

@@ -36,7 +36,7 @@ namespace Tests
         }
 
         [Fact]
-        public void F9_TouchHandlerRaisesWorldPointsForFingerZero()
+        public void TouchHandlerRaisesWorldPointsForFingerZero()
         {
             TouchHandler.Init();
             TouchHandler.Init();
@@ -60,7 +60,7 @@ namespace Tests
         }
 
         [Fact]
-        public void F9_TouchEventFollowsOneFingerOnItsCollider()
+        public void TouchEventFollowsOneFingerOnItsCollider()
         {
             var touch = Touchable("key", 2, 0, typeof(TouchEvent)).GetComponent<TouchEvent>();
             var seen = new System.Collections.Generic.List<string>();
@@ -82,7 +82,7 @@ namespace Tests
         }
 
         [Fact]
-        public void F9_TouchGameObjectIgnoresPressesOverTheUI()
+        public void TouchGameObjectIgnoresPressesOverTheUI()
         {
             var touch = Touchable("toy", 0, 0, typeof(TouchGameObject)).GetComponent<TouchGameObject>();
             int on = 0, off = 0;
@@ -107,7 +107,7 @@ namespace Tests
         }
 
         [Fact]
-        public void F9_TouchButtonExtendHoldsUntilReleaseOrExit()
+        public void TouchButtonExtendHoldsUntilReleaseOrExit()
         {
             var button = Touchable("button", 0, 0, typeof(TouchButtonExtend)).GetComponent<TouchButtonExtend>();
             int began = 0, pressed = 0, ended = 0;

@@ -21,7 +21,7 @@ namespace Tests
         }
 
         [Fact]
-        public void F6_OpenPanelOpensOnClickWithSound()
+        public void OpenPanelOpensOnClickWithSound()
         {
             OpenPanel open = null;
             Engine.Build(() =>
@@ -38,7 +38,7 @@ namespace Tests
         }
 
         [Fact]
-        public void F7_ModalEntersAndLeavesWithItsEases()
+        public void ModalEntersAndLeavesWithItsEases()
         {
             ModalAnimation modal = null;
             int exits = 0;
@@ -74,7 +74,7 @@ namespace Tests
         }
 
         [Fact]
-        public void F8_ScrollZoomCentresAndZoomsTheNearestItem()
+        public void ScrollZoomCentresAndZoomsTheNearestItem()
         {
             RectTransform content = null;
             Engine.Build(() =>
@@ -115,7 +115,7 @@ namespace Tests
         }
 
         [Fact]
-        public void F10_SimpleParallaxMovesWrapsStopsAndPlays()
+        public void SimpleParallaxMovesWrapsStopsAndPlays()
         {
             Parallax parallax = null;
             Engine.Build(() =>
@@ -146,7 +146,7 @@ namespace Tests
         }
 
         [Fact]
-        public void F10_CompleteParallaxFillsTheScreenWithoutGaps()
+        public void CompleteParallaxFillsTheScreenWithoutGaps()
         {
             Parallax parallax = null;
             Engine.Build(() =>
@@ -167,7 +167,7 @@ namespace Tests
         }
 
         [Fact]
-        public void F11_CamerasSizeFromTheScreen()
+        public void CamerasSizeFromTheScreen()
         {
             Camera pixel = null, width = null;
             ScaleWidthCamera scale = null;
@@ -188,7 +188,7 @@ namespace Tests
         }
 
         [Fact]
-        public void F12_SortingTakeOutSoundTransitionAndLimits()
+        public void SortingTakeOutSoundTransitionAndLimits()
         {
             Engine.RegisterScene(0, "Next", () => new GameObject("next"));
             GameObject box = null;
